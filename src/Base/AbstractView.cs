@@ -200,9 +200,9 @@ namespace Branevia.UI.Base
         /// </summary>
         protected virtual void Start()
         {
-            // Only a view that is not yet shown and uses MoveToLimbo is pushed away at start; the
-            // other modes rely on their own default state.
-            if (IsVisible || _configuration.Value.DisableMode != ViewConfiguration.EDisableMode.MoveToLimbo)
+            // Only a view that no state has shown or hidden yet and uses MoveToLimbo is pushed away
+            // at start (a hide has pushed it already); the other modes rely on their own default state.
+            if (_lastViewState != EViewState.None || _configuration.Value.DisableMode != ViewConfiguration.EDisableMode.MoveToLimbo)
             {
                 return;
             }
