@@ -164,6 +164,39 @@ namespace Branevia.UI.Tests
         }
 
         [Fact]
+        public void ViewShownAgainDuringItsOutroEndsTheOutroAndPlaysItsIntro()
+        {
+            BuildScene();
+            GameObject view = AddView<EmptyView>("Game",
+                ", \"_transitionIntroTriggers\": [{\"Trigger\": \"In\"}], \"_transitionOutroTriggers\": [{\"Trigger\": \"Out\", \"FromState\": \"Game\"}]");
+            Run();
+
+            Manager.ChangeState("Game");
+            Manager.ChangeState("Menu");
+            Manager.ChangeState("Game");
+            Engine.Frame(0.1f);
+
+            Assert.True(view.activeSelf);
+            Assert.False(view.GetComponent<EmptyView>().IsPlayingHideAnimation);
+            Assert.Equal(new[] { "In", "Out", "In" }, view.GetComponent<Animator>().FiredTriggers);
+
+            // The outro that was cut short no longer waits for the exit state.
+            view.GetComponent<Animator>().Play("Exit");
+            Engine.Frame(0.1f);
+            Assert.True(view.activeSelf);
+        }
+
+        [Fact]
+        public void SecondViewOnAnObjectIsLoggedAsAnError()
+        {
+            var view = new GameObject("Twice");
+            view.AddComponent<EmptyView>();
+            view.AddComponent<TrackingView>();
+
+            Assert.Contains("[Error] [AbstractView] There's more than one 'AbstractView' in this gameObject! (Twice)", Log);
+        }
+
+        [Fact]
         public void DelaysCountScaledOrUnscaledTimeUnlessIgnored()
         {
             BuildScene();
