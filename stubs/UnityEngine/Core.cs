@@ -108,7 +108,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
         LeftBracket = 91,
         RightBracket = 93
     }
@@ -262,9 +261,6 @@ namespace UnityEngine.Serialization
     {
         public FormerlySerializedAsAttribute(string oldName)
         {
-            OldName = oldName;
         }
-
-        public string OldName { get; }
     }
 }

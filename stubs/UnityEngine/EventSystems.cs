@@ -11,10 +11,7 @@ namespace UnityEngine.EventSystems
     {
         public BaseEventData(EventSystem eventSystem)
         {
-            EventSystem = eventSystem;
         }
-
-        internal EventSystem EventSystem { get; }
     }
 
     public class PointerEventData : BaseEventData
