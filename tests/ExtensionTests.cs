@@ -17,19 +17,6 @@ namespace Branevia.UI.Tests
     {
         private static UIEventSystem Hub => Singleton<UIEventSystem>.Instance;
 
-        private static GameObject Scene()
-        {
-            var root = new GameObject("Scene");
-            root.SetActive(false);
-            return root;
-        }
-
-        private static void Start(GameObject root)
-        {
-            root.SetActive(true);
-            Engine.Frame(0.1f);
-        }
-
         [Fact]
         public void EventSystemDispatchesWithParametersToItsCurrentListeners()
         {
@@ -52,7 +39,7 @@ namespace Branevia.UI.Tests
         [Fact]
         public void ToggleEventsSetOtherTogglesAndFireAnimatorTriggers()
         {
-            GameObject root = Scene();
+            GameObject root = EmptyScene();
             GameObject source = Child(root, "Source");
             Add<Toggle>(source);
             Add<ToggleEventDispatcher>(source, "{\"_eventType\": \"sound\"}");
@@ -64,7 +51,7 @@ namespace Branevia.UI.Tests
             Add<ToggleEventListenerOnToggle>(latch, "{\"_eventList\": [{\"EventType\": \"sound\", \"OnBehavior\": \"ON\", \"OffBehavior\": \"NONE\"}]}");
             GameObject icon = Child(root, "Icon");
             Add<ToggleEventListenerOnAnimator>(icon, "{\"_eventList\": [{\"EventType\": \"sound\", \"OnBehavior\": \"FadeIn\", \"OffBehavior\": \"FadeOut\"}]}");
-            Start(root);
+            Run();
 
             Engine.Click(source);
             Assert.True(followerToggle.isOn);
@@ -79,7 +66,7 @@ namespace Branevia.UI.Tests
         [Fact]
         public void PointerEventsReachTheListenersWhileTheControlIsInteractable()
         {
-            GameObject root = Scene();
+            GameObject root = EmptyScene();
             GameObject button = Child(root, "Button");
             Button buttonControl = Add<Button>(button);
             Add<PointerEventDispatcher>(button,
@@ -89,7 +76,7 @@ namespace Branevia.UI.Tests
                 "{\"_eventList\": [{\"EventType\": \"hover\", \"PointerEventType\": \"PointerEnter\", \"Animation\": \"Glow\"}," +
                 " {\"EventType\": \"hover\", \"PointerEventType\": \"PointerExit\", \"Animation\": \"Never\"}," +
                 " {\"EventType\": \"press\", \"PointerEventType\": \"PointerDown\", \"Animation\": \"Squash\"}]}");
-            Start(root);
+            Run();
             var data = new PointerEventData(null);
 
             Engine.Send<IPointerEnterHandler>(button, handler => handler.OnPointerEnter(data));
@@ -105,11 +92,11 @@ namespace Branevia.UI.Tests
         [Fact]
         public void DropdownFiresEachTriggerOnceByPriorityWaitingOutItsState()
         {
-            GameObject root = Scene();
+            GameObject root = EmptyScene();
             GameObject dropdown = Child(root, "Dropdown");
             Add<DropdownAnimatorTrigger>(dropdown,
                 "{\"_active\": \"Active\", \"_normal\": \"Normal\", \"_highlight\": \"Highlight\", \"_pressed\": \"Pressed\"}");
-            Start(root);
+            Run();
             Animator animator = dropdown.GetComponent<Animator>();
             var data = new PointerEventData(null);
 
@@ -133,7 +120,7 @@ namespace Branevia.UI.Tests
         [Fact]
         public void ToggleTriggerDrivesTheAnimatorsIsOnBoolAndLogsAMissingParameter()
         {
-            GameObject root = Scene();
+            GameObject root = EmptyScene();
             GameObject toggle = Child(root, "Toggle");
             Add<Toggle>(toggle);
             Animator animator = Add<Animator>(toggle, "{\"_parameters\": [\"isOn\"]}");
@@ -142,7 +129,7 @@ namespace Branevia.UI.Tests
             Add<Toggle>(bare);
             Add<Animator>(bare);
             Add<ToggleTrigger>(bare);
-            Start(root);
+            Run();
 
             Engine.Click(toggle);
 

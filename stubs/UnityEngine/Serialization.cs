@@ -6,6 +6,7 @@ namespace UnityEngine
     using System.Collections;
     using System.Collections.Generic;
     using System.Globalization;
+    using System.Linq;
     using System.Reflection;
     using System.Runtime.CompilerServices;
     using System.Text.Json;
@@ -55,9 +56,30 @@ namespace UnityEngine
                 : RuntimeHelpers.GetUninitializedObject(type);
         }
 
-        internal static IList CreateList(Type type, int count)
+        internal static Type ItemType(Type listType)
         {
-            return type.IsArray ? Array.CreateInstance(type.GetElementType(), count) : (IList)Activator.CreateInstance(type);
+            return listType.IsArray ? listType.GetElementType() : listType.GetGenericArguments()[0];
+        }
+
+        /// <summary>
+        /// A list, or an array, of the type holding the items.
+        /// </summary>
+        internal static IList CreateList(Type type, IEnumerable<object> items)
+        {
+            var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(ItemType(type)));
+            foreach (object item in items)
+            {
+                list.Add(item);
+            }
+
+            if (!type.IsArray)
+            {
+                return list;
+            }
+
+            Array array = Array.CreateInstance(ItemType(type), list.Count);
+            list.CopyTo(array, 0);
+            return array;
         }
 
         /// <summary>
@@ -80,7 +102,7 @@ namespace UnityEngine
                 }
                 else if (IsList(type))
                 {
-                    field.SetValue(target, CreateList(type, 0));
+                    field.SetValue(target, CreateList(type, Array.Empty<object>()));
                 }
                 else if (IsValueClass(type) && depth < MaxDepth)
                 {
@@ -117,22 +139,7 @@ namespace UnityEngine
             Type type = value.GetType();
             if (IsList(type))
             {
-                var source = (IList)value;
-                IList copy = CreateList(type, source.Count);
-                for (int i = 0; i < source.Count; i++)
-                {
-                    object item = CopyValue(source[i], map);
-                    if (type.IsArray)
-                    {
-                        copy[i] = item;
-                    }
-                    else
-                    {
-                        copy.Add(item);
-                    }
-                }
-
-                return copy;
+                return CreateList(type, ((IList)value).Cast<object>().Select(item => CopyValue(item, map)));
             }
 
             if (IsValueClass(type))
@@ -209,22 +216,8 @@ namespace UnityEngine
 
             if (SerializedFields.IsList(type))
             {
-                Type itemType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
-                IList list = SerializedFields.CreateList(type, element.GetArrayLength());
-                int index = 0;
-                foreach (JsonElement item in element.EnumerateArray())
-                {
-                    if (type.IsArray)
-                    {
-                        list[index++] = Read(itemType, item);
-                    }
-                    else
-                    {
-                        list.Add(Read(itemType, item));
-                    }
-                }
-
-                return list;
+                Type itemType = SerializedFields.ItemType(type);
+                return SerializedFields.CreateList(type, element.EnumerateArray().Select(item => Read(itemType, item)));
             }
 
             object value = SerializedFields.Create(type);
