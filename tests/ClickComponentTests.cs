@@ -43,11 +43,14 @@ namespace Branevia.UI.Tests
             Engine.Submit(button);
             Assert.Equal(new[] { "Game" }, Manager.CurrentStates);
 
-            // The last state of its possible list that became current is the one it changes to.
-            Manager.ChangeState("Shop");
+            // The last state of its possible list that became current is the one it changes to,
+            // with the context it came with.
+            var context = new UIContext();
+            Manager.ChangeState("Shop", context);
             Manager.ChangeState("Menu");
             Engine.Click(button);
             Assert.Equal(new[] { "Shop" }, Manager.CurrentStates);
+            Assert.Same(context, Manager.CurrentStateContextMap[0].Value);
 
             // The click turns the toggle on first; turning it off changes nothing.
             Engine.Click(toggle);
@@ -168,14 +171,17 @@ namespace Branevia.UI.Tests
         {
             BuildScene();
             AddView<EmptyView>("Menu");
-            GameObject stack = Control<StateStackComponent>("Stack", "{\"_possibleStateList\": [\"Menu\", \"Game\"]}");
+            GameObject stack = Control<StateStackComponent>("Stack", "{\"_possibleStateList\": [\"Game\", \"Shop\"]}");
             Run();
+            var context = new UIContext();
 
+            // Each change that leaves a listed state records the state left, with the change's context.
             Manager.ChangeState("Game");
             Manager.ChangeState("Shop");
-            Manager.ChangeState("Menu");
+            Manager.ChangeState("Menu", context);
             Engine.Click(stack);
             Assert.Equal(new[] { "Shop" }, Manager.CurrentStates);
+            Assert.Same(context, Manager.CurrentStateContextMap[0].Value);
             Engine.Click(stack);
             Assert.Equal(new[] { "Game" }, Manager.CurrentStates);
             Engine.Click(stack);

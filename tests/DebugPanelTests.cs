@@ -12,7 +12,7 @@ namespace Branevia.UI.Tests
 {
     /// <summary>
     /// The debug panel: a StateDebuggerView whose row template holds a title, a layer switch and a
-    /// state switch template, linked as the scene file links them.
+    /// state switch template in one toggle group, linked as the scene file links them.
     /// </summary>
     public class DebugPanelTests : EngineTest
     {
@@ -25,19 +25,21 @@ namespace Branevia.UI.Tests
             _panel = AddView<StateDebuggerView>("");
             GameObject row = Child(_panel, "Row");
             LayerDebugComponent layer = Add<LayerDebugComponent>(row);
+            ToggleGroup group = Add<ToggleGroup>(row);
             Set(layer, "_titleText", Add<Text>(Child(row, "Title")));
-            Set(layer, "_disableLayerDebugComponent", Switch<DisableLayerDebugComponent>(row, "LayerSwitch"));
-            Set(layer, "_changeStateDebugComponent", Switch<ChangeStateDebugComponent>(row, "StateSwitch"));
+            Set(layer, "_disableLayerDebugComponent", Switch<DisableLayerDebugComponent>(row, "LayerSwitch", group));
+            Set(layer, "_changeStateDebugComponent", Switch<ChangeStateDebugComponent>(row, "StateSwitch", group));
             var view = _panel.GetComponent<StateDebuggerView>();
             Set(view, "_layerDebugComponent", layer);
             Run();
             return view;
         }
 
-        private static T Switch<T>(GameObject row, string name) where T : Component
+        private static T Switch<T>(GameObject row, string name, ToggleGroup group) where T : Component
         {
             GameObject stateSwitch = Child(row, name);
             Toggle toggle = Add<Toggle>(stateSwitch);
+            Set(toggle, "_group", group);
             Text text = Add<Text>(stateSwitch);
             T component = Add<T>(stateSwitch);
             Set(component, "_stateToggle", toggle);
@@ -74,6 +76,7 @@ namespace Branevia.UI.Tests
 
             Engine.Click(SwitchNamed<ChangeStateDebugComponent>("Game"));
             Assert.Equal(new[] { "Game", "DEBUG_STATE_TEMP" }, Manager.CurrentStates);
+            Assert.Equal("Layer 0: Menu Game* Shop", Rows()[0]);
 
             Engine.Click(SwitchNamed<DisableLayerDebugComponent>("Layer 0"));
             Assert.Equal(new[] { "DEBUG_STATE_TEMP" }, Manager.CurrentStates);

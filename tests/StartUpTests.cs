@@ -33,6 +33,16 @@ namespace Branevia.UI.Tests
         }
 
         [Fact]
+        public void WithNoViewAnywhereStartStillAppliesTheDefaults()
+        {
+            BuildScene();
+
+            Run();
+
+            Assert.Equal(new[] { "Menu" }, Manager.CurrentStates);
+        }
+
+        [Fact]
         public void WithNoViewUnderItStartBindsTheViewsOfTheScene()
         {
             BuildScene();

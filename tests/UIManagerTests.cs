@@ -20,6 +20,7 @@ namespace Branevia.UI.Tests
         {
             BuildScene(extraJson);
             _menu = AddView<EmptyView>("Menu", ", \"_transitionOutroTriggers\": [{\"Trigger\": \"Out\", \"FromState\": \"Menu\"}]");
+            AddView<EmptyView>("Pause", ", \"_disableMode\": \"DisableCanvas\"");
             Run();
             Manager.OnAfterViewStateChange += (from, to, layer, context) => _changes.Add(from + ">" + to);
         }
@@ -153,6 +154,13 @@ namespace Branevia.UI.Tests
 
             Assert.False(_menu.activeSelf);
             Assert.Equal(new[] { "Shop" }, Manager.CurrentStates);
+
+            // A view with no outro trigger ends its hide at once and blocks nothing.
+            Manager.ChangeState("Pause");
+            Manager.DisableLayer(1);
+            Engine.Frame(0.1f);
+            Manager.ChangeState("Game");
+            Assert.Equal(new[] { "Game" }, Manager.CurrentStates);
         }
 
         [Fact]

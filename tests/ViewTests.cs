@@ -47,7 +47,7 @@ namespace Branevia.UI.Tests
             GameObject disabled = AddView<EmptyView>("Game");
             Canvas canvas = Add<Canvas>(Child(AddView<EmptyView>("Game", ", \"_disableMode\": \"DisableCanvas\""), "Canvas"));
             GameObject limbo = AddView<EmptyView>("Game", ", \"_disableMode\": \"MoveToLimbo\"");
-            limbo.transform.localPosition = new Vector3(1.0f, 2.0f, 0.0f);
+            limbo.transform.localPosition = new Vector3(1.0f, 2.0f, 3.0f);
             GameObject untouched = AddView<TrackingView>("Game", ", \"_disableMode\": \"DoNothing\"");
             Run();
 
@@ -58,7 +58,7 @@ namespace Branevia.UI.Tests
 
                 Assert.True(disabled.activeSelf);
                 Assert.True(canvas.enabled);
-                Assert.Equal(0.0f, limbo.transform.localPosition.z);
+                Assert.Equal(3.0f, limbo.transform.localPosition.z);
                 Assert.Equal("show GameView", Manager.FindController<TrackingController>().Calls.Last());
 
                 Manager.ChangeState("Menu");
@@ -109,7 +109,7 @@ namespace Branevia.UI.Tests
             Assert.Same(controller, menu.Controller);
             Assert.Same(controller, shop.Controller);
             Assert.Same(menu, controller.FirstView);
-            Assert.Equal(new[] { "hide MenuView", "show Game,ShopView", "transition Game,ShopView" }, controller.Calls.Distinct());
+            Assert.Equal(new[] { "hide MenuView", "show Game,ShopView", "transition Game,ShopView" }, controller.Calls);
         }
 
         [Fact]
@@ -140,7 +140,7 @@ namespace Branevia.UI.Tests
         {
             BuildScene();
             GameObject view = AddView<EmptyView>("Game,Shop",
-                ", \"_transitionIntroTriggers\": [{\"Trigger\": \"FromMenu\", \"FromState\": \"Menu\"}, {\"Trigger\": \"AnyIntro\", \"FromState\": \"NONE\"}]" +
+                ", \"_transitionIntroTriggers\": [{\"Trigger\": \"FromMenu\", \"FromState\": \"Menu\"}, {\"Trigger\": \"AnyIntro\", \"FromState\": \"NONE\"}, {\"Trigger\": \"FromMenu\"}]" +
                 ", \"_transitionInternalTriggers\": [{\"Trigger\": \"ToGame\", \"ToState\": \"Game\"}, {\"Trigger\": \"ToShop\", \"ToState\": \"Shop\"}]" +
                 ", \"_transitionOutroTriggers\": [{\"Trigger\": \"Out\", \"FromState\": \"Shop\", \"ToState\": \"Menu\"}]");
             Run();
@@ -152,7 +152,8 @@ namespace Branevia.UI.Tests
             Manager.ChangeState("Menu");
             Engine.Frame(0.1f);
 
-            Assert.Equal(new[] { "FromMenu", "ToShop", "Out" }, animator.FiredTriggers);
+            // Every matching trigger fires once, in list order.
+            Assert.Equal(new[] { "FromMenu", "AnyIntro", "ToShop", "Out" }, animator.FiredTriggers);
             Assert.True(view.activeSelf);
             Assert.True(emptyView.IsPlayingHideAnimation);
 

@@ -192,6 +192,7 @@ namespace Branevia.UI.Base
                 Debug.LogError("[AbstractView] There's more than one 'AbstractView' in this gameObject! (" +
                                gameObject.name + ")", gameObject);
             }
+            _savedZ = transform.localPosition.z;
             return;
         }
 

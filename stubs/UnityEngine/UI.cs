@@ -93,6 +93,17 @@ namespace UnityEngine.UI
             }
         }
 
+        /// <summary>
+        /// An enabled toggle is one of the toggles of the group that its field names.
+        /// </summary>
+        private void OnEnable()
+        {
+            if (_group != null && !_group.Toggles.Contains(this))
+            {
+                _group.Toggles.Add(this);
+            }
+        }
+
         public void OnPointerClick(PointerEventData eventData)
         {
             if (eventData.button == PointerEventData.InputButton.Left)

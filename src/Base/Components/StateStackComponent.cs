@@ -58,8 +58,8 @@ namespace Branevia.UI.Base.Components
                 return;
             }
 
-            // Pushes the destination, not the origin, with its context.
-            _stateQueue.Push(newState);
+            // Pushes the state that was left, with the context of the change.
+            _stateQueue.Push(new KeyValuePair<string, object>(pFromState, pUiContext));
         }
 
         public void OnPointerClick(PointerEventData pEventData)

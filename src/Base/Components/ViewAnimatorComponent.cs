@@ -219,10 +219,11 @@ namespace Branevia.UI.Base.Components
 				_mustNotifyOutroFinished = true;
 				_outroCoroutine = EventProxy.StartCoroutine (WaitForOutroAnimationEnd (_animator.Value));
 
-				// With no matching trigger the exit state may never be reached, so the finish is
-				// raised at once; the polling coroutine stays running.
+				// With no matching trigger the exit state may never be reached, so the outro is
+				// ended and the finish is raised at once.
 				if (!PlayTransition (_transitionOutroTriggers, fromState, toState))
 				{
+					AbortOutro ();
 					OnOutroAnimationFinished (EventArgs.Empty);
 				}
 			}
@@ -275,9 +276,6 @@ namespace Branevia.UI.Base.Components
 					if (!result.Contains (transition.Trigger))
 					{
 						result.Add (transition.Trigger);
-						// The loop stops at the first matching trigger, so at most one trigger is
-						// added per call and list order sets priority.
-						break;
 					}
 				}
 			}

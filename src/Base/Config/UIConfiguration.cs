@@ -137,10 +137,12 @@ namespace Branevia.UI.Base.Config
 					else
 					{
 						views[i].BindManager ();
-						// This runs once per view, so the default states are applied views.Count
-						// times.
-						SetDefaultState ();
 					}
+				}
+
+				if (!_forceActiveViews)
+				{
+					SetDefaultState ();
 				}
 			}
 
