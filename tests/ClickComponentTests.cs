@@ -91,7 +91,7 @@ namespace Branevia.UI.Tests
             {
                 GameObject tab = Child(Root, states[i]);
                 toggles[i] = Add<Toggle>(tab);
-                toggles[i].group = group;
+                Set(toggles[i], "_group", group);
                 Add<ChangeStateComponent>(tab, "{\"_state\": \"" + states[i] + "\", \"_forceStateSync\": true}");
             }
 

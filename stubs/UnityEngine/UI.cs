@@ -78,19 +78,6 @@ namespace UnityEngine.UI
         public ToggleGroup group
         {
             get { return _group; }
-            set
-            {
-                if (_group != null)
-                {
-                    _group.Toggles.Remove(this);
-                }
-
-                _group = value;
-                if (value != null)
-                {
-                    value.Toggles.Add(this);
-                }
-            }
         }
 
         /// <summary>
