@@ -247,6 +247,11 @@ namespace Branevia.UI.Tests
 
             panel.SetActive(true);
             Assert.Equal(new[] { "In", "Swap" }, animator.FiredTriggers);
+
+            // An outro asked of an inactive view ends at once.
+            panel.SetActive(false);
+            Manager.ChangeState("Menu");
+            Assert.False(view.GetComponent<EmptyView>().IsPlayingHideAnimation);
         }
     }
 }

@@ -100,9 +100,9 @@ namespace Branevia.UI.Base
         /// </summary>
         internal bool IsPlayingHideAnimation
         {
-            // Reading Value here creates the animator component if missing, so asking a
-            // never-animated view whether it is hiding can add a ViewAnimatorComponent.
-            get { return _viewAnimator != null && _viewAnimator.Value.IsPlayingHideAnimation; }
+            // HasValue is checked first so that asking a never-animated view whether it is hiding
+            // adds no ViewAnimatorComponent.
+            get { return _viewAnimator.HasValue && _viewAnimator.Value.IsPlayingHideAnimation; }
         }
 
         /// <summary>

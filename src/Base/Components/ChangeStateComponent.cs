@@ -110,10 +110,11 @@ namespace Branevia.UI.Base.Components
         private void AfterViewStateChange(string pFromState, string pToState, int pLayer, object pUiContext)
         {
             // Unity's null check is true for destroyed components still held by the event; the
-            // method keeps running after unsubscribing.
+            // method stops after unsubscribing.
             if (this == null)
             {
                 RemoveListeners();
+                return;
             }
 
             if (_possibleStateList.Contains(pToState))

@@ -45,6 +45,7 @@ namespace Branevia.UI.Base.Components
             if (this == null)
             {
                 RemoveListeners();
+                return;
             }
 
             var newState = new KeyValuePair<string, object>(pToState, pUiContext);
