@@ -231,7 +231,7 @@ namespace Branevia.UI.Base.Components
 			{
 				// An inactive view has nothing to animate, so the outro counts as finished
 				// immediately.
-				_isHiding = false;
+				AbortOutro ();
 				OnOutroAnimationFinished (EventArgs.Empty);
 			}
 		}
