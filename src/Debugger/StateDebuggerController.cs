@@ -150,8 +150,8 @@ namespace Branevia.UI.Debugger
         /// </summary>
         internal void HideMe()
         {
-            // Hides the panel by turning off layer 31.
-            UIManager.Instance.DisableLayer(31);
+            // Hides the panel by turning off the layer reserved for the debug state.
+            UIManager.Instance.DisableLayer(UIManager.DebugLayerIndex);
         }
     }
 }
