@@ -84,12 +84,12 @@ namespace Branevia.UI.Extension
             // sends, are handled.
             if (evtParams != null && evtParams.Length > 0 && evtParams[0] != null && evtParams[0] is EPointerEventType)
             {
-                EPointerEventType eventType2 = (EPointerEventType)evtParams[0];
+                EPointerEventType pointerEventType = (EPointerEventType)evtParams[0];
                 foreach (var eventTypeListener in _eventList)
                 {
                     // Every entry matching both the name and the pointer type fires its trigger.
                     if (eventTypeListener.EventType == eventType &&
-                        eventType2.Equals(eventTypeListener.PointerEventType))
+                        pointerEventType.Equals(eventTypeListener.PointerEventType))
                     {
                         _animator.SetTrigger(eventTypeListener.Animation);
                     }
