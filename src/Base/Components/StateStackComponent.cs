@@ -9,7 +9,7 @@ namespace Branevia.UI.Base.Components
 
     public class StateStackComponent : MonoBehaviour, IPointerClickHandler
     {
-        private Stack<KeyValuePair<string, object>> _stateQueue;
+        private Stack<KeyValuePair<string, object>> _stateStack;
 
         private static readonly KeyValuePair<string, object> _defaultContext = default(KeyValuePair<string, object>);
 
@@ -27,7 +27,7 @@ namespace Branevia.UI.Base.Components
 
             // Created in Awake, so the stack is empty whenever the component is enabled again
             // after OnDisable.
-            _stateQueue = new Stack<KeyValuePair<string, object>>(10);
+            _stateStack = new Stack<KeyValuePair<string, object>>(10);
         }
 
         private void AddListeners()
@@ -60,7 +60,7 @@ namespace Branevia.UI.Base.Components
             }
 
             // Pushes the state that was left, with the context of the change.
-            _stateQueue.Push(new KeyValuePair<string, object>(pFromState, pUiContext));
+            _stateStack.Push(new KeyValuePair<string, object>(pFromState, pUiContext));
         }
 
         public void OnPointerClick(PointerEventData pEventData)
@@ -81,15 +81,15 @@ namespace Branevia.UI.Base.Components
         private KeyValuePair<string, object> Pop()
         {
             // The popped entry is remembered so the state change it triggers is not pushed again.
-            return _stateQueue.Count == 0
+            return _stateStack.Count == 0
                 ? (_lastRemovedState = _defaultContext)
-                : (_lastRemovedState = _stateQueue.Pop());
+                : (_lastRemovedState = _stateStack.Pop());
         }
 
         private void OnDisable()
         {
             // Disabling loses the whole back history.
-            _stateQueue.Clear();
+            _stateStack.Clear();
         }
     }
 }
