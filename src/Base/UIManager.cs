@@ -105,7 +105,7 @@ namespace Branevia.UI.Base
 			if (!_controllers.ContainsKey(type)) {
 				// Each controller type has one shared instance, created on first bind and reused
 				// by every view of that type.
-				_controllers[type] = (BaseController)Activator.CreateInstance<TC>();
+				_controllers[type] = Activator.CreateInstance<TC>();
 			}
 			
 			_controllers[type].RegisterView(pView);
@@ -117,8 +117,7 @@ namespace Branevia.UI.Base
 			Type type = typeof(TC);
 
 			if (_controllers.ContainsKey(type)) {
-				BaseController controller = _controllers[type];
-				return controller as TC;
+				return _controllers[type] as TC;
 			}
 
 			return null;
