@@ -39,8 +39,8 @@ namespace Branevia.UI.Base.Config
         [SerializeField]
         private List<StateTrigger>       _transitionInternalTriggers;
 
-		public float                    IntroDelay { get { return IgnoreDelay == true ? 0.0f : _introDelay; } }
-        public float                    OutroDelay { get { return IgnoreDelay == true ? 0.0f : _outroDelay; } }
+		public float                    IntroDelay { get { return IgnoreDelay ? 0.0f : _introDelay; } }
+        public float                    OutroDelay { get { return IgnoreDelay ? 0.0f : _outroDelay; } }
         public string                   ExitState { get { return _exitState; } }
         public EDisableMode             DisableMode { get { return _disableMode; } }
 
