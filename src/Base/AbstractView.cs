@@ -193,7 +193,6 @@ namespace Branevia.UI.Base
                                gameObject.name + ")", gameObject);
             }
             _savedZ = transform.localPosition.z;
-            return;
         }
 
         /// <summary>
@@ -377,7 +376,6 @@ namespace Branevia.UI.Base
                 Context = uiContext;
                 Show(previousState, currentState);
             }
-            return;
         }
 
         /// <summary>
@@ -406,7 +404,6 @@ namespace Branevia.UI.Base
                 OnTransitionStarting();
                 Transition(currentState, nextState);
             }
-            return;
         }
 
         #endregion
@@ -525,7 +522,6 @@ namespace Branevia.UI.Base
             {
                 handler(this, e);
             }
-            return;
         }
 
         /// <summary>
